@@ -1,0 +1,161 @@
+using UnityEngine;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+using System.Xml.Serialization;
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+
+[System.Serializable]
+public class ProfileInfos
+{
+    public static ProfileInfos currentInstance;
+
+    public string profileName;
+    public int currLoop;
+    public int bestPattern;
+    public int lives;
+    public float time;
+    public bool godModeUsed;
+    public string[] inputs;
+    public bool coop;
+
+    public ProfileInfos(string p, int c, int b, int l, float t, bool g, string[] i, bool co)
+    {
+        profileName = p;
+        currLoop = c;
+        bestPattern = b;
+        lives = l;
+        time = t;
+        godModeUsed = g;
+        inputs = i;
+        coop = co;
+    }
+
+    public static ProfileInfos blankProfile(string name)
+    {
+        return new ProfileInfos(name, -1, -1, -1, 0f, false, null, false);
+    }
+
+
+    public void LoadProfile()
+    {
+        GameManager.savedLoop = currLoop;
+        GameManager.bestPattern = bestPattern;
+        GameManager.savedLives = lives;
+        GameManager.savedTime = time;
+        GameManager.usedGodMode = godModeUsed;
+        if (inputs != null)
+        {
+            Player.inputs = inputs;
+        }
+        GameManager.coop = coop;
+    }
+
+}
+
+
+[System.Serializable]
+public class ProfilesDatas : ISerializable
+{
+    public static ProfileInfos[] profilesDatas = new ProfileInfos[3] ;
+    public ProfilesDatas()
+    {
+    }
+    //DESERIALIZE
+    public ProfilesDatas(SerializationInfo info, StreamingContext context)
+    {
+        profilesDatas = (ProfileInfos[])info.GetValue("datas", typeof(ProfileInfos[]));
+        
+    }
+
+    //SERIALIZE
+    public void GetObjectData(SerializationInfo info, StreamingContext context)
+    {
+        info.AddValue("datas", profilesDatas, typeof(GameManager[]));
+       
+    }
+}
+
+
+sealed class ProfilesBinder : SerializationBinder
+{
+    static readonly Type[] allowedTypes =
+    {
+        typeof(ProfilesDatas),
+        typeof(ProfileInfos),
+        typeof(ProfileInfos[]),
+        typeof(GameManager[]),
+        typeof(string),
+        typeof(string[])
+    };
+
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        foreach (Type t in allowedTypes)
+        {
+            if (t.FullName == typeName)
+            {
+                return t;
+            }
+        }
+        throw new SerializationException("Unexpected type in save file: " + typeName);
+    }
+}
+
+
+public static class SaveLoad
+{
+
+    static string filePath = Application.persistentDataPath + "savedDatas.data";
+    static IFormatter formatter = new BinaryFormatter { Binder = new ProfilesBinder() };
+
+
+    static void SerializeItem(string fileName, IFormatter formatter)
+    {
+        if (File.Exists(filePath) == false)
+        {
+            File.Create(filePath).Dispose();
+        }
+        ProfilesDatas wins = new ProfilesDatas();
+        if (GameManager.profileNumber != -1)
+        {
+            ProfilesDatas.profilesDatas[GameManager.profileNumber] = ProfileInfos.currentInstance;
+            if (Player.inputs[0] != null)
+            {
+                ProfilesDatas.profilesDatas[GameManager.profileNumber].inputs = Player.inputs;
+            }
+        }
+        FileStream stream = new FileStream(fileName, FileMode.Create);
+        
+        formatter.Serialize(stream, wins);
+        stream.Close();
+    }
+
+    static void DeserializeItem(string fileName, IFormatter formatter)
+    {
+        if (File.Exists(filePath))
+        {
+            FileStream readStream = new FileStream(fileName, FileMode.Open);
+            ProfilesDatas wins = (ProfilesDatas)formatter.Deserialize(readStream);
+            readStream.Close();
+        }
+    }
+
+
+
+    //SAVE
+    public static void Save()
+    {
+        SerializeItem(filePath, formatter);
+    }
+
+    //LOAD
+    public static void Load()
+    {
+        DeserializeItem(filePath, formatter);
+
+    }
+}

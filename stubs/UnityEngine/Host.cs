@@ -17,11 +17,10 @@ namespace UnityEngine
 
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        static readonly List<Component> components = new List<Component>();
-        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static readonly List<Renderer> renderers = new List<Renderer>();
-        static readonly List<Collider> colliders = new List<Collider>();
-        static readonly List<Camera> cameras = new List<Camera>();
+        // The components of active scene objects, in creation order: what callbacks, rendering and
+        // physics go through, so that thousands of pooled objects cost nothing while inactive.
+        static readonly SortedSet<Component> live = new SortedSet<Component>(Comparer<Component>.Create((a, b) => a.id.CompareTo(b.id)));
+        static long lastId;
         static readonly List<Coroutine> routines = new List<Coroutine>();
         internal static readonly List<Call> invokes = new List<Call>();
         static readonly List<Object> toDestroy = new List<Object>();
@@ -48,19 +47,13 @@ namespace UnityEngine
         /// <summary>Marks an object and its children as a prefab: outside the scene, no callbacks.</summary>
         public static GameObject Prefab(GameObject go)
         {
-            go.prefab = true;
-            foreach (Transform child in go.transform.children) Prefab(child.gameObject);
+            foreach (GameObject g in Tree(go)) g.prefab = true;
+            Refresh(go);
             return go;
         }
 
         /// <summary>Live components of a type in the loaded scene, in creation order.</summary>
-        public static IEnumerable<T> Live<T>()
-        {
-            Type t = typeof(T);
-            IEnumerable<Component> source = typeof(MonoBehaviour).IsAssignableFrom(t) ? behaviours : typeof(Renderer).IsAssignableFrom(t) ? renderers
-                : typeof(Collider).IsAssignableFrom(t) ? colliders : typeof(Camera).IsAssignableFrom(t) ? cameras : components;
-            return source.Where(c => !c.destroyed && !c.gameObject.prefab && c.gameObject.activeInHierarchy).OfType<T>();
-        }
+        public static IEnumerable<T> Live<T>() => live.OfType<T>();
 
         public static void Press(string button) => pressNext.Add(button);
 
@@ -129,7 +122,7 @@ namespace UnityEngine
         /// <summary>OnApplicationQuit on every live behaviour.</summary>
         public static void Quit()
         {
-            foreach (MonoBehaviour b in behaviours.Where(b => !b.destroyed && !b.gameObject.prefab).ToList()) Send(b, "OnApplicationQuit");
+            foreach (MonoBehaviour b in objects.Where(o => !o.prefab).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList()) Send(b, "OnApplicationQuit");
         }
 
         public static void Frames(int count)
@@ -147,7 +140,7 @@ namespace UnityEngine
             InputField field = EventSystem.current ? EventSystem.current.currentSelectedGameObject?.GetComponent<InputField>() : null;
             if (field && typed.Length > 0) field.text += typed;
 
-            List<MonoBehaviour> all = behaviours.ToList();
+            List<MonoBehaviour> all = live.OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour b in all)
                 if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
             foreach (MonoBehaviour b in all)
@@ -179,7 +172,7 @@ namespace UnityEngine
             foreach (Object o in toDestroy.ToList())
             {
                 if (o is GameObject go) DestroyNow(go);
-                else if (o is Component c && !c.destroyed) { c.destroyed = true; c.gameObject.components.Remove(c); }
+                else if (o is Component c && !c.destroyed) { c.destroyed = true; c.gameObject.components.Remove(c); live.Remove(c); }
             }
             if (toDestroy.Count > 0) Sweep();
             toDestroy.Clear();
@@ -226,12 +219,19 @@ namespace UnityEngine
         internal static void Attach(GameObject go, Component c)
         {
             c.gameObject = go;
+            c.id = ++lastId;
             go.components.Add(c);
-            components.Add(c);
-            if (c is MonoBehaviour b) behaviours.Add(b);
-            else if (c is Renderer r) renderers.Add(r);
-            else if (c is Collider k) colliders.Add(k);
-            else if (c is Camera m) cameras.Add(m);
+            if (!go.prefab && go.activeInHierarchy) live.Add(c);
+        }
+
+        /// <summary>Puts the components of an object and its children in or out of the live set.</summary>
+        internal static void Refresh(GameObject go)
+        {
+            foreach (GameObject g in Tree(go))
+            {
+                bool on = !g.destroyed && !g.prefab && g.activeInHierarchy;
+                foreach (Component c in g.components) if (on) live.Add(c); else live.Remove(c);
+            }
         }
 
         static GameObject Root(GameObject go) => go.transform.parentTransform == null ? go : Root(go.transform.parentTransform.gameObject);
@@ -247,9 +247,11 @@ namespace UnityEngine
                 foreach (Transform child in old.children) child.parentTransform = t;
                 t.children.AddRange(old.children);
                 old.destroyed = true;
+                live.Remove(old);
                 go.components[0] = t;
                 t.gameObject = go;
-                components.Add(t);
+                t.id = ++lastId;
+                Refresh(go);
                 return t;
             }
             Attach(go, c);
@@ -262,6 +264,7 @@ namespace UnityEngine
         internal static void ActiveChanged(GameObject go, bool wasActive)
         {
             if (go.prefab || wasActive == go.activeInHierarchy) return;
+            Refresh(go);
             foreach (GameObject g in Tree(go).ToList())
                 foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
                 {
@@ -343,7 +346,7 @@ namespace UnityEngine
             foreach (GameObject g in Tree(go).ToList())
             {
                 g.destroyed = true;
-                foreach (Component c in g.components) c.destroyed = true;
+                foreach (Component c in g.components) { c.destroyed = true; live.Remove(c); }
             }
             if (go.transform.parentTransform != null) go.transform.parentTransform.children.Remove(go.transform);
         }
@@ -351,11 +354,6 @@ namespace UnityEngine
         static void Sweep()
         {
             objects.RemoveAll(o => o.destroyed);
-            components.RemoveAll(c => c.destroyed);
-            behaviours.RemoveAll(c => c.destroyed);
-            renderers.RemoveAll(c => c.destroyed);
-            colliders.RemoveAll(c => c.destroyed);
-            cameras.RemoveAll(c => c.destroyed);
             routines.RemoveAll(c => c.owner.destroyed);
             invokes.RemoveAll(c => c.owner.destroyed);
         }
@@ -370,6 +368,7 @@ namespace UnityEngine
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             if (position.HasValue) root.transform.position = position.Value;
             if (rotation.HasValue) root.transform.rotation = rotation.Value;
+            Refresh(root);
             foreach (GameObject g in Tree(root))
                 foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>())
                     if (g.activeInHierarchy) Awake(b);

@@ -93,6 +93,7 @@ namespace UnityEngine
 
     public class Component : Object
     {
+        internal long id;
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
@@ -138,6 +139,7 @@ namespace UnityEngine
                 parentTransform?.children.Remove(this);
                 parentTransform = value;
                 value?.children.Add(this);
+                Host.Refresh(gameObject);
                 position = worldPosition;
                 rotation = worldRotation;
             }

@@ -83,11 +83,11 @@ public class Bullet : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Disable does not return from Update, so the rest of this Update still runs once after
-        // the lifetime ends.
+        // Once the lifetime ends the bullet is back in the pool, so the rest of Update is skipped.
         if (Time.time - creationTime > lifetime)
         {
             Disable();
+            return;
         }
 
         // Movement, homing and scaling run only while timeBeforeStopping is zero or more. When

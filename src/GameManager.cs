@@ -667,10 +667,13 @@ public class GameManager : MonoBehaviour
         ProfileInfos.currentInstance.currLoop = currLoop;
         ProfileInfos.currentInstance.lives = lives;
         ProfileInfos.currentInstance.coop = coop;
-        // On quit the current pattern is written as the best pattern, even if it is lower than the
-        // stored one.
+        // On quit the current pattern is written as the best pattern only when it is higher.
         int pattern = (currLoop * 2) + 1 + (loops[currLoop].endPatt ? 1 : 0);
-        ProfileInfos.currentInstance.bestPattern = pattern;
+        if (pattern > bestPattern)
+        {
+            bestPattern = pattern;
+            ProfileInfos.currentInstance.bestPattern = bestPattern;
+        }
 
         savedTime = Time.timeSinceLevelLoad;
         ProfileInfos.currentInstance.time = savedTime;

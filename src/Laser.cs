@@ -80,6 +80,7 @@ public class Laser : MonoBehaviour
     public void Disable(bool reset = false)
     {
         CancelInvoke();
+        GameManager.GetInstance().laserPoolActive.Remove(gameObject);
         // A particle plays only if the laser was firing. It sits at the beam's midpoint and
         // matches the current beam width.
         if (reset == true && firing == true)
@@ -109,8 +110,9 @@ public class Laser : MonoBehaviour
     }
 
     /// <summary>
-    /// Shrinks the caution ray to zero width before returning the laser to the pool. growingSpeed
-    /// sets the rate of both widening and shrinking.
+    /// Shrinks the caution ray to zero width before returning the laser to the pool (Disable has
+    /// already taken it off laserPoolActive). growingSpeed sets the rate of both widening and
+    /// shrinking.
     /// </summary>
     IEnumerator DisableCoroutine()
     {
@@ -122,7 +124,6 @@ public class Laser : MonoBehaviour
             yield return null;
         }
         GameManager.GetInstance().laserPool.Add(gameObject);
-        GameManager.GetInstance().laserPoolActive.Remove(gameObject);
         gameObject.SetActive(false);
     }
 

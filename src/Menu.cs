@@ -156,13 +156,12 @@ public class Menu : MonoBehaviour
 
         bool coucou = true;
         // Each typed character must match the same position in either code, or the buffer is
-        // cleared. Indexing assumes the buffer never grows past the shorter code without matching
-        // or resetting, because codeGod has only six characters.
+        // cleared. A position past the end of a code is a mismatch for that code.
         for (int i = 0; i < cheatCode.Length; i++)
         {
-            if (!codeKpop[i].Equals(cheatCode[i]))
+            if (i >= codeKpop.Length || !codeKpop[i].Equals(cheatCode[i]))
             {
-                if (!codeGod[i].Equals(cheatCode[i]))
+                if (i >= codeGod.Length || !codeGod[i].Equals(cheatCode[i]))
                 {
                     cheatCode = string.Empty;
                     coucou = false;
@@ -434,6 +433,8 @@ public class Menu : MonoBehaviour
     {
         SoundManager.GetInstance().PlayButtonClick();
         GameManager.difficulty = Difficulty;
+        // A new game starts from its difficulty's lives, not from a save that Continue loaded.
+        GameManager.loadGame = false;
 
         StartCoroutine(LoadGameCo());
     }

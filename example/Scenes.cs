@@ -105,7 +105,7 @@ public static class Scenes
             Button profile = Btn("Profile" + (i + 1), menu.MenuGroup.transform, () => menu.ProfileOnClick(slot));
             Label("ProfileName", profile);
             Label("BestLoop", profile);
-            Obj("Thumbnail", profile).AddComponent<Image>();
+            Obj("Thumbnail", profile, false).AddComponent<Image>();
             menu.profiles[i] = profile.gameObject;
             Btn("Delete" + (i + 1), menu.MenuGroup.transform, () => menu.DeleteProfile(slot));
         }

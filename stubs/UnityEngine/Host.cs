@@ -146,7 +146,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in all)
                 if (b.started && Live(b)) Send(b, "Update");
 
-            foreach (Call call in invokes.Where(c => c.due <= time).ToList())
+            foreach (Call call in invokes.Where(c => c.due <= Time.time).ToList())
             {
                 if (!invokes.Remove(call) || call.owner.destroyed) continue;
                 Send(call.owner, call.method);

@@ -159,19 +159,10 @@ public class GameTests
     [Fact]
     public void ResetPatternEndsWithLiveLaser()
     {
-        GameManager gm = Play.Game(g => g.currLoop = 1);
-        Task<bool> play = Task.Run(() =>
-        {
-            for (int i = 0; i < 900; i++)
-            {
-                (bool lasers, int lives) = (gm.laserPoolActive.Count > 0, gm.lives);
-                Host.Frame();
-                if (lasers && gm.lives < lives) return gm.laserPoolActive.Count == 0;
-            }
-            return false;
-        });
-        Assert.True(play.Wait(60000), "the game froze");
-        Assert.True(play.Result);
+        GameManager gm = Play.Game(g => (g.currLoop, g.loops[1].pattern.sources) = (1, new[] { g.loops[1].pattern.sources[1] }));
+        Task play = Task.Run(() => Play.Until(() => gm.lives < 100));
+        Assert.True(play.Wait(20000), "the game froze");
+        Assert.Equal((0, 3), (gm.laserPoolActive.Count, Host.Live<ParticleSystem>().Count()));
     }
 
     [Fact]

@@ -84,7 +84,7 @@ static class Play
     public static void Shows(string line) => Assert.Contains(line, Screen);
     public static string Selected => EventSystem.current.currentSelectedGameObject?.name;
     public static bool Active(string name) => Host.Live<Transform>().Any(t => t.name == name);
-    public static string[] Texts(string name) => Host.Live<Text>().Where(t => t.name == name).Select(t => t.text).ToArray();
+    public static string[] Texts(string name) => Host.Live<Text>().Where(t => t.enabled && t.name == name).Select(t => t.text).ToArray();
     public static T Find<T>(string name) where T : Component => Host.Live<T>().Single(c => c.name == name);
 
     /// <summary>Runs frames until the condition holds, at most a limit.</summary>

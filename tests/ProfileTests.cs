@@ -99,6 +99,7 @@ public class ProfileTests
         string home = Directory.CreateTempSubdirectory("bullet-hell-home-").FullName;
         Session(home, "click Profile1\ntype Dana\npress Submit\nframes 1\nclick Quit\nframes 1\nclick Quit\n");
         Assert.Contains("text ProfileName: Dana", Session(home, "show\nclick Quit\n"));
+        Directory.Delete(home, true);
     }
 
     [Fact]

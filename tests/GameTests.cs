@@ -157,11 +157,12 @@ public class GameTests
     }
 
     [Fact]
-    public void ResetPatternEndsWithLiveLaser()
+    public async Task ResetPatternEndsWithLiveLaser()
     {
         GameManager gm = Play.Game(g => (g.currLoop, g.loops[1].pattern.sources) = (1, new[] { g.loops[1].pattern.sources[1] }));
         Task play = Task.Run(() => Play.Until(() => gm.lives < 100));
-        Assert.True(play.Wait(20000), "the game froze");
+        Assert.Same(play, await Task.WhenAny(play, Task.Delay(20000)));
+        await play;
         Assert.Equal((0, 3), (gm.laserPoolActive.Count, Host.Live<ParticleSystem>().Count()));
     }
 

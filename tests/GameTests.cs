@@ -9,7 +9,8 @@ using Xunit;
 /// <summary>Jobs 17 to 30: the game.</summary>
 public class GameTests
 {
-    static float Yaw(Transform t) => (MathF.Atan2(t.forward.x, t.forward.z) * 180 / MathF.PI + 360) % 360;
+    static float Yaw(Vector3 d) => (MathF.Atan2(d.x, d.z) * 180 / MathF.PI + 360) % 360;
+    static float Yaw(Transform t) => Yaw(t.forward);
     static Color Colour(TriggerZone zone) => zone.GetComponent<Renderer>().material.color;
 
     [Fact]
@@ -113,7 +114,7 @@ public class GameTests
         Assert.InRange(bullet.transform.localScale.x, 0.3f, 0.35f);
         Play.Run("frames 35");
         Vector3 toPlayer = gm.player[0].position - bullet.transform.position;
-        Assert.Equal(MathF.Round((MathF.Atan2(toPlayer.x, toPlayer.z) * 180 / MathF.PI + 360) % 360), MathF.Round(Yaw(bullet.transform)), 0);
+        Assert.Equal(MathF.Round(Yaw(toPlayer)), MathF.Round(Yaw(bullet.transform)), 0);
         Play.Run("frames 100");
         Vector3 stopped = bullet.transform.position;
         Play.Run("frames 10");

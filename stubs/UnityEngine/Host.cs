@@ -313,19 +313,19 @@ namespace UnityEngine
 
         static void Triggers()
         {
-            List<Collider> live = Live<Collider>().ToList();
+            List<Collider> colliders = Live<Collider>().ToList();
             var now = new HashSet<(Collider, Collider)>();
-            for (int i = 0; i < live.Count; i++)
-                for (int j = i + 1; j < live.Count; j++)
+            for (int i = 0; i < colliders.Count; i++)
+                for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    if (!(live[i].isTrigger || live[j].isTrigger) || !(live[i] is BoxCollider a) || !(live[j] is BoxCollider b)) continue;
+                    if (!(colliders[i].isTrigger || colliders[j].isTrigger) || !(colliders[i] is BoxCollider a) || !(colliders[j] is BoxCollider b)) continue;
                     var (aMin, aMax) = a.WorldBox();
                     var (bMin, bMax) = b.WorldBox();
                     if (aMin.x < bMax.x && bMin.x < aMax.x && aMin.y < bMax.y && bMin.y < aMax.y && aMin.z < bMax.z && bMin.z < aMax.z) now.Add((a, b));
                 }
             foreach (var (a, b) in now.Where(p => !contacts.Contains(p)).ToList()) Touch(a, b, "OnTriggerEnter");
             foreach (var (a, b) in contacts.Where(p => !now.Contains(p)).ToList())
-                if (live.Contains(a) && live.Contains(b)) Touch(a, b, "OnTriggerExit");
+                if (colliders.Contains(a) && colliders.Contains(b)) Touch(a, b, "OnTriggerExit");
             contacts = now;
         }
 

@@ -25,10 +25,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
-        public override bool Equals(object other) => ReferenceEquals(this, other);
-
-        public override int GetHashCode() => base.GetHashCode();
-
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static T Instantiate<T>(T original) where T : Object => Host.Clone(original, null, null);

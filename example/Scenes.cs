@@ -230,15 +230,18 @@ public static class Scenes
             players[i] = go.transform;
         }
 
-        Transform Wall(string name, float x, float z, float width, float depth)
+        // Each wall stands on its inner face, where the moving arena holds players, and its box lies
+        // outward from there.
+        Transform Wall(string name, float x, float z, float width, float depth, float outX, float outZ)
         {
             GameObject wall = At(name, null, x, z);
             wall.layer = ObstacleLayer;
-            wall.AddComponent<BoxCollider>().size = new Vector3(width, 2, depth);
+            BoxCollider box = wall.AddComponent<BoxCollider>();
+            (box.size, box.center) = (new Vector3(width, 2, depth), new Vector3(outX, 0, outZ));
             return wall.transform;
         }
-        Transform left = Wall("LeftWall", -16, 0, 1, 22), right = Wall("RightWall", 16, 0, 1, 22);
-        Transform top = Wall("TopWall", 0, 9.5f, 34, 1), bottom = Wall("BottomWall", 0, -9.5f, 34, 1);
+        Transform left = Wall("LeftWall", -15.5f, 0, 1, 22, -0.5f, 0), right = Wall("RightWall", 15.5f, 0, 1, 22, 0.5f, 0);
+        Transform top = Wall("TopWall", 0, 9, 34, 1, 0, 0.5f), bottom = Wall("BottomWall", 0, -9, 34, 1, 0, -0.5f);
 
         ParticleSystem particle = Host.Prefab(Obj("Particle")).AddComponent<ParticleSystem>();
         GameObject bulletPrefab = Obj("Bullet");
@@ -315,7 +318,9 @@ public static class Scenes
         hole.cameraGame = gameCamera;
         Obj("FPS", canvas.transform).AddComponent<FPSDisplay>();
 
-        gm.loops = new[] { LoopOne(), LoopTwo(left, right, top, bottom), LoopThree(bulletPrefab) };
+        // Fifty loops, a hundred patterns: the first 49 take the two loop designs in turn, the last is
+        // the final loop.
+        gm.loops = Enumerable.Range(1, 49).Select(n => n % 2 == 1 ? LoopOne(n) : LoopTwo(n, left, right, top, bottom)).Append(LoopThree(50, bulletPrefab)).ToArray();
     }
 
     static T Emitter<T>(Component parent, string name) where T : PatternCreator
@@ -355,10 +360,10 @@ public static class Scenes
         return loop;
     }
 
-    /// <summary>Loop 1: rings of bullets around two shields, then a fan aimed at the player.</summary>
-    static LoopManager LoopOne()
+    /// <summary>Odd loops: rings of bullets around two shields, then a fan aimed at the player.</summary>
+    static LoopManager LoopOne(int number)
     {
-        LoopManager loop = Loop("Loop1");
+        LoopManager loop = Loop("Loop" + number);
         loop.pattern = Pattern("Rings", loop);
         var rings = Emitter<PatternCreatorBurst>(loop.pattern, "RingEmitter");
         (rings.nbBullets, rings.rotSpawner, rings.timer, rings.spdOvrLifetime) = (8, Constant(22.5f), Constant(1.5f), Constant(0.6f));
@@ -374,11 +379,11 @@ public static class Scenes
         return loop;
     }
 
-    /// <summary>Loop 2: a spiral and laser fans around a moving shield, then a flower whose bullets
-    /// fire their own rings while the walls close in.</summary>
-    static LoopManager LoopTwo(Transform left, Transform right, Transform top, Transform bottom)
+    /// <summary>Even loops: a spiral and laser fans around a moving shield, then a flower whose
+    /// bullets fire their own rings while the walls close in.</summary>
+    static LoopManager LoopTwo(int number, Transform left, Transform right, Transform top, Transform bottom)
     {
-        LoopManager loop = Loop("Loop2");
+        LoopManager loop = Loop("Loop" + number);
         loop.pattern = Pattern("Spiral", loop);
         var spiral = Emitter<PatternCreatorProg>(loop.pattern, "SpiralEmitter");
         (spiral.iterRay, spiral.timer, spiral.spdOvrLifetime, spiral.bulletsSprite) = (Constant(17), Constant(0.15f), Constant(0.8f), PatternCreator.BulletSprites.Round);
@@ -409,11 +414,11 @@ public static class Scenes
         return loop;
     }
 
-    /// <summary>Loop 3, the final one: homing bullets that stop and grow around a shield, then two
-    /// final patterns on their own timers, the last with the standalone expert emitter.</summary>
-    static LoopManager LoopThree(GameObject bulletPrefab)
+    /// <summary>The final loop: homing bullets that stop and grow around a shield, then two final
+    /// patterns on their own timers, the last with the standalone expert emitter.</summary>
+    static LoopManager LoopThree(int number, GameObject bulletPrefab)
     {
-        LoopManager loop = Loop("Loop3");
+        LoopManager loop = Loop("Loop" + number);
         loop.pattern = Pattern("Hunters", loop);
         var hunters = Emitter<PatternCreatorBurst>(loop.pattern, "HunterEmitter");
         (hunters.nbBullets, hunters.rotSpawner, hunters.timer, hunters.lifetime) = (6, Curve(0, 0, 10, 180), Constant(1.5f), 5);

@@ -76,7 +76,7 @@ public class GameTests
         Assert.Equal((false, "boss damage"), (Play.Active("RemainingTime"), SoundManager.GetInstance().SFX.clip.name));
         Assert.NotEqual(new Vector3(0, 0, 7).ToString(), gm.Boss.position.ToString());
         Play.Run("frames 130");
-        Play.Shows("text LoopNbr: 3 / 6");
+        Play.Shows("text LoopNbr: 3 / 100");
         Play.Shows("text PatternName: Spiral");
         Assert.Equal(new Vector3(0, 0, 7).ToString(), gm.Boss.position.ToString());
     }
@@ -107,7 +107,7 @@ public class GameTests
     [Fact]
     public void BulletsMoveTurnScaleHomeStopAndEnd()
     {
-        GameManager gm = Play.Game(g => (g.currLoop, GameManager.godmode) = (2, true));
+        GameManager gm = Play.Continue(49, 100);
         Bullet bullet = Host.Live<Bullet>().OrderBy(b => MathF.Abs(Yaw(b.transform) - 120)).First();
         Play.Run("frames 30");
         Assert.Equal((120f, 2.25f), (MathF.Round(Yaw(bullet.transform)), MathF.Round((bullet.transform.position - new Vector3(0, 0, 7)).magnitude, 2)));
@@ -201,7 +201,10 @@ public class GameTests
     [Fact]
     public void FinalLoopAndVictory()
     {
-        GameManager gm = Play.Game(g => (g.currLoop, g.skipFirstPatternTest, GameManager.godmode) = (2, true, true));
+        Play.Menu();
+        (GameManager.bestPattern, GameManager.difficulty, GameManager.godmode) = (100, 0, true);
+        Play.Load("Menu");
+        GameManager gm = Play.Training(100);
         Play.Run("frames 200");
         Assert.Equal((true, false), (Play.Active("Storm"), Play.Active("Finale")));
         Play.Run("frames 200");
@@ -252,10 +255,11 @@ public class GameTests
         GameManager gm = Play.Game(g => (g.currLoop, g.skipFirstPatternTest, GameManager.godmode) = (1, true, true));
         Transform left = Play.Find<Transform>("LeftWall");
         Play.Run("hold Horizontal player solo -1", "frames 300");
-        Assert.Equal(-11, left.position.x, 0);
+        Assert.Equal(-10.5f, left.position.x, 1);
         Assert.True(gm.player[0].position.x >= left.position.x);
         Play.Run("frames 200");
-        Assert.Equal(-16, left.position.x);
+        Assert.Equal(-15.5f, left.position.x);
+        Assert.InRange(gm.player[0].position.x, -15.5f, -15);
     }
 
     [Fact]
@@ -284,25 +288,22 @@ public class GameTests
     [Fact]
     public void LivesByDifficultyAndHardBonus()
     {
-        Play.Game(g =>
-        {
-            LoopManager[] l = g.loops;
-            (g.loops, g.currLoop, g.skipFirstPatternTest, l[1].timer, GameManager.godmode) = (new[] { l[0], l[0], l[0], l[0], l[1], l[0] }, 4, true, 1, true);
-        }, difficulty: 1);
+        Play.Game(difficulty: 1);
         Play.Shows("text Lives: 005");
-        Play.Shows("text LoopNbr: 10 / 12");
-        Play.Run("frames 200");
+        Play.Continue(4, 5, difficulty: 1);
+        Play.Run("hold Vertical player solo 1", "frames 15", "hold Vertical player solo 0", "hold Horizontal player solo -1", "frames 45",
+            "hold Horizontal player solo 0", "frames 330", "hold Horizontal player solo 1", "frames 90", "hold Horizontal player solo 0");
+        Play.Until(() => Play.Texts("LoopNbr").Single() == "11 / 100", 1200);
         Play.Shows("text Lives: 006");
-        Play.Shows("text LoopNbr: 11 / 12");
     }
 
     [Fact]
     public void GlobalPatternNumberGivesLoop()
     {
         Play.Game(g => GameManager.loadPatternStart = 3, difficulty: 10);
-        Assert.Equal(new[] { "3 / 6", "Spiral", "001" }, new[] { "LoopNbr", "PatternName", "Lives" }.Select(n => Play.Texts(n).Single()));
+        Assert.Equal(new[] { "3 / 100", "Spiral", "001" }, new[] { "LoopNbr", "PatternName", "Lives" }.Select(n => Play.Texts(n).Single()));
         Play.Game(g => GameManager.loadPatternStart = 6, difficulty: 10);
-        Assert.Equal(new[] { "6 / 6", "Finale" }, new[] { "LoopNbr", "PatternName" }.Select(n => Play.Texts(n).Single()));
+        Assert.Equal(new[] { "6 / 100", "Fan" }, new[] { "LoopNbr", "PatternName" }.Select(n => Play.Texts(n).Single()));
     }
 
     [Fact]

@@ -65,7 +65,7 @@ public class MenuTests
         (GameManager.savedLoop, GameManager.savedLives) = (1, 42);
         Play.Load("Menu");
         Play.Run("click Continue", "frames 1", "press Submit", "frames 1");
-        Play.Shows("text LoopNbr: 3 / 6");
+        Play.Shows("text LoopNbr: 3 / 100");
         Play.Shows("text Lives: 042");
     }
 
@@ -103,6 +103,10 @@ public class MenuTests
         Play.Shows("text Lives: 001");
         Play.Shows("text PatternName: Fan");
         Play.Until(() => Host.activeScene == "Menu");
+        GameManager.bestPattern = 100;
+        Play.Load("Menu");
+        Play.Training(100);
+        Assert.Equal(new[] { "100 / 100", "Finale" }, new[] { "LoopNbr", "PatternName" }.Select(n => Play.Texts(n).Single()));
     }
 
     [Fact]

@@ -73,6 +73,27 @@ static class Play
         return gm;
     }
 
+    /// <summary>Continues, from the Menu, a run saved at that loop, with god mode on.</summary>
+    public static GameManager Continue(int loop, int lives, int difficulty = 0)
+    {
+        Profile();
+        (ProfileInfos.currentInstance.currLoop, ProfileInfos.currentInstance.lives) = (loop, lives);
+        ProfileInfos.currentInstance.LoadProfile();
+        (GameManager.difficulty, GameManager.godmode) = (difficulty, true);
+        Load("Menu");
+        Run("click Continue", "frames 1", "press Submit", "frames 1");
+        return GameManager.GetInstance();
+    }
+
+    /// <summary>Starts a training pattern from the Menu, turning its pages.</summary>
+    public static GameManager Training(int pattern)
+    {
+        Run("click Training");
+        for (int page = 1; page <= (pattern - 1) / 10; page++) Run("click Next");
+        Run("click " + pattern, "frames 1", "press Submit", "frames 1");
+        return GameManager.GetInstance();
+    }
+
     public static string Run(params string[] lines)
     {
         var output = new StringWriter();

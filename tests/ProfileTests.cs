@@ -54,10 +54,10 @@ public class ProfileTests
         ProfilesDatas.profilesDatas[0] = new ProfileInfos("Ann", -1, 2, -1, 0, false, null, false);
         ProfilesDatas.profilesDatas[1] = new ProfileInfos("Cid", 1, 4, 42, 30, true, new[] { "coop keyboard 1", "coop keyboard 2" }, true);
         Play.Load("ProfilesMenu");
-        Play.Run("click Profile2", "frames 1");
+        Play.Run("click Profile2", "click Continue");
         Assert.Equal(("Menu", 1, 4, 42, 30f), (Host.activeScene, GameManager.savedLoop, GameManager.bestPattern, GameManager.savedLives, GameManager.savedTime));
         Assert.Equal((true, true, "coop keyboard 2"), (GameManager.usedGodMode, GameManager.coop, Player.inputs[1]));
-        Play.Shows("button Continue");
+        Assert.True(Play.Active("PanelLoadScreen"));
     }
 
     [Fact]

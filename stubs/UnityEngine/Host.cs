@@ -71,9 +71,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Selects, then clicks, the active and interactable button or toggle of that name.</summary>
+        /// <summary>Runs the pending Starts, then selects and clicks the active and interactable button or toggle of that name.</summary>
         public static bool Click(string name)
         {
+            Starts();
             Selectable target = Live<Selectable>().FirstOrDefault(s => s.name == name && s.interactable && (s is Button || s is Toggle));
             if (target == null) return false;
             Safe(() =>
@@ -87,6 +88,7 @@ namespace UnityEngine
 
         public static bool Hover(string name)
         {
+            Starts();
             IPointerEnterHandler[] handlers = Live<Component>().Where(c => c.name == name).SelectMany(c => c.GetComponents<IPointerEnterHandler>()).Distinct().ToArray();
             if (handlers.Length == 0) return false;
             Safe(() => { foreach (IPointerEnterHandler h in handlers) h.OnPointerEnter(new PointerEventData()); });
@@ -96,6 +98,7 @@ namespace UnityEngine
 
         public static bool Slide(string name, float value)
         {
+            Starts();
             Slider slider = Live<Slider>().FirstOrDefault(s => s.name == name);
             if (slider == null) return false;
             Safe(() => slider.value = value);
@@ -141,8 +144,7 @@ namespace UnityEngine
             if (field && typed.Length > 0) field.text += typed;
 
             List<MonoBehaviour> all = live.OfType<MonoBehaviour>().ToList();
-            foreach (MonoBehaviour b in all)
-                if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
+            Starts(all);
             foreach (MonoBehaviour b in all)
                 if (b.started && Live(b)) Send(b, "Update");
 
@@ -184,6 +186,15 @@ namespace UnityEngine
             }
             if (pendingScene != null) Load(pendingScene);
             time += 1.0 / 60.0;
+        }
+
+        /// <summary>The pending Start calls, which the engine runs before a frame's input is handled.</summary>
+        static void Starts() => Starts(live.OfType<MonoBehaviour>().ToList());
+
+        static void Starts(List<MonoBehaviour> all)
+        {
+            foreach (MonoBehaviour b in all)
+                if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
         }
 
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && !b.gameObject.prefab && b.gameObject.activeInHierarchy;

@@ -46,6 +46,8 @@ public class CollisionDetection : MonoBehaviour
             Texture2D texture = GetRTPixels(cameraCollision.targetTexture);
             for (int i = 0; i < pos.GetLength(0); i++)
             {
+                // A hidden player (respawning or after game over) can't be hit.
+                if (!GameManager.GetInstance().player[i].gameObject.activeInHierarchy) continue;
 
                 Vector3 p = pos[i];
                 // The square reaches pixelWidth/100 to each side. On a 1920x1080 camera that is 19

@@ -183,8 +183,9 @@ public class GameManager : MonoBehaviour
         if (currLoop == 0) usedGodMode = false;
 
         SoundManager.GetInstance().PlayMusicGame();
-        // Difficulty lives only apply to a fresh run; a loaded game keeps its saved lives.
-        if (!loadGame)
+        // Difficulty lives only apply to a fresh run; a loaded game keeps its saved lives and a
+        // practice start its single life.
+        if (!loadGame && loadPatternStart == -1)
         {
             switch (difficulty)
             {
@@ -236,6 +237,7 @@ public class GameManager : MonoBehaviour
         if (lives <= 0)
         {
             savedLoop = -1;
+            ProfileInfos.currentInstance.currLoop = -1;
             // Same global pattern number as shown in the UI: loop 3 in its second pattern gives
             // 3*2+1+1 = 8.
             int pattern = (currLoop * 2) + 1 + (loops[currLoop].endPatt ? 1 : 0);
@@ -281,6 +283,7 @@ public class GameManager : MonoBehaviour
         // 100 marks a completed game, above any real pattern number.
         bestPattern = 100;
         savedLoop = -1;
+        ProfileInfos.currentInstance.currLoop = -1;
         ProfileInfos.currentInstance.bestPattern = 100;
 
         SoundManager.GetInstance().PlayBossDamage();
@@ -664,11 +667,14 @@ public class GameManager : MonoBehaviour
 
     public void OnApplicationQuit()
     {
-        ProfileInfos.currentInstance.currLoop = currLoop;
-        ProfileInfos.currentInstance.lives = lives;
+        // After victory, after game over and in training nothing is left to continue.
+        bool ended = victory || lives <= 0 || loadPatternStart != -1;
+        ProfileInfos.currentInstance.currLoop = ended ? -1 : currLoop;
+        ProfileInfos.currentInstance.lives = ended ? -1 : lives;
         ProfileInfos.currentInstance.coop = coop;
-        // On quit the current pattern is written as the best pattern only when it is higher.
-        int pattern = (currLoop * 2) + 1 + (loops[currLoop].endPatt ? 1 : 0);
+        // On quit the current pattern is written as the best pattern only when it is higher; after
+        // victory it is already 100.
+        int pattern = victory ? 100 : (currLoop * 2) + 1 + (loops[currLoop].endPatt ? 1 : 0);
         if (pattern > bestPattern)
         {
             bestPattern = pattern;

@@ -106,6 +106,9 @@ public class Laser : MonoBehaviour
             GameManager.GetInstance().DisableParticleLaser(ps);
             ps.Play();
         }
+        // A cleared laser stops firing and never fires again.
+        firing = false;
+        disabled = true;
         StartCoroutine(DisableCoroutine());
     }
 

@@ -58,7 +58,7 @@ public class Menu : MonoBehaviour
     public string[] thumbnailPaths;
     private Sprite[] patternThumbnails;
 
-    private static bool soloOrCoop;
+    private bool soloOrCoop;
 
     private void Start()
     {
@@ -226,8 +226,6 @@ public class Menu : MonoBehaviour
     {
         SoundManager.GetInstance().PlayButtonClick();
 
-        // soloOrCoop is static, so whether the Solo and Coop buttons are open lasts beyond this
-        // Menu instance.
         if (!soloOrCoop)
         {
             soloOrCoop = true;

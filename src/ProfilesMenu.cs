@@ -36,6 +36,7 @@ public class ProfilesMenu : MonoBehaviour
 
         //Load Profiles Datas
         SaveLoad.Load();
+        GameManager.profileNumber = -1;
 
         // Exactly three profile slots, and the profiles array must match ProfilesDatas index for
         // index. A null entry is an empty slot.
@@ -198,6 +199,7 @@ public class ProfilesMenu : MonoBehaviour
         SoundManager.GetInstance().PlayButtonClick();
         CreateProfileGroup.SetActive(false);
         MenuGroup.SetActive(true);
+        GameManager.profileNumber = -1;
     }
 
     public void OnApplicationQuit()

@@ -165,6 +165,8 @@ public class GameTests
         Assert.Same(play, await Task.WhenAny(play, Task.Delay(20000)));
         await play;
         Assert.Equal((0, 3), (gm.laserPoolActive.Count, Host.Live<ParticleSystem>().Count()));
+        Play.Run("frames 2");
+        Assert.All(Host.Live<Laser>(), l => Assert.Equal(0, l.collisionRay.widthMultiplier));
     }
 
     [Fact]
@@ -182,11 +184,15 @@ public class GameTests
     [Fact]
     public void GameOver()
     {
-        GameManager gm = Play.Game(g => (g.skipFirstPatternTest, g.lives) = (true, 1), difficulty: 10);
+        GameManager gm = Play.Game(g => (g.skipFirstPatternTest, g.lives, ProfileInfos.currentInstance.currLoop) = (true, 1, 1), difficulty: 10);
         Play.Until(() => Play.Active("PanelGameOver"));
-        Assert.Equal(("TryAgain", 2, 2), (Play.Selected, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern));
-        Play.Run("frames 70");
+        Assert.Equal(("TryAgain", 2, 2, -1), (Play.Selected, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern, ProfileInfos.currentInstance.currLoop));
+        Play.Run("frames 300");
         Assert.Equal(0.5f, SoundManager.GetInstance().BGM.pitch, 2);
+        Play.Shows("text Lives: 000");
+        Host.Quit();
+        SaveLoad.Load();
+        Assert.Equal((-1, -1), (ProfilesDatas.profilesDatas[0].currLoop, ProfilesDatas.profilesDatas[0].lives));
         Play.Run("click TryAgain");
         GameManager again = GameManager.GetInstance();
         Assert.NotSame(gm, again);
@@ -202,7 +208,7 @@ public class GameTests
     public void FinalLoopAndVictory()
     {
         Play.Menu();
-        (GameManager.bestPattern, GameManager.difficulty, GameManager.godmode) = (100, 0, true);
+        (GameManager.bestPattern, GameManager.difficulty, GameManager.godmode, ProfileInfos.currentInstance.currLoop) = (100, 0, true, 5);
         Play.Load("Menu");
         GameManager gm = Play.Training(100);
         Play.Run("frames 200");
@@ -211,11 +217,15 @@ public class GameTests
         Assert.Equal((false, true), (Play.Active("Storm"), Play.Active("Finale")));
         Assert.Contains(Host.Live<Bullet>(), b => !gm.bulletPoolActive.Contains(b.gameObject));
         Play.Run("frames 220");
-        Assert.Equal(("BackVictory", 100, 100), (Play.Selected, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern));
-        Assert.Equal(new[] { "Easy", "0h 0m 10s", "100", "God mode was used" }, new[] { "DifficultyText", "TimeText", "LivesText", "GodModeText" }.Select(n => Play.Texts(n).Single()));
+        Assert.Equal(("BackVictory", 100, 100, -1), (Play.Selected, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern, ProfileInfos.currentInstance.currLoop));
+        Assert.Equal(new[] { "Easy", "0h 0m 10s", "1", "God mode was used" }, new[] { "DifficultyText", "TimeText", "LivesText", "GodModeText" }.Select(n => Play.Texts(n).Single()));
         string boss = gm.Boss.position.ToString();
         Play.Run("frames 60");
         Assert.NotEqual(boss, gm.Boss.position.ToString());
+        Host.Quit();
+        ProfilesDatas.profilesDatas = new ProfileInfos[3];
+        SaveLoad.Load();
+        Assert.Equal((-1, 100), (ProfilesDatas.profilesDatas[0].currLoop, ProfilesDatas.profilesDatas[0].bestPattern));
     }
 
     [Fact]
@@ -236,11 +246,11 @@ public class GameTests
     [Fact]
     public void QuitDuringGameNeverLowersBestPattern()
     {
-        Play.Game(g => (GameManager.loadPatternStart, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern) = (1, 6, 6));
+        Play.Game(g => (GameManager.loadPatternStart, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern, ProfileInfos.currentInstance.currLoop) = (1, 6, 6, 3));
         Host.Quit();
         ProfilesDatas.profilesDatas = new ProfileInfos[3];
         Play.Load("ProfilesMenu");
-        Assert.Equal("6", Play.Texts("BestLoop")[0]);
+        Assert.Equal(("6", -1, -1), (Play.Texts("BestLoop")[0], ProfilesDatas.profilesDatas[0].currLoop, ProfilesDatas.profilesDatas[0].lives));
 
         Play.Game(g => g.skipFirstPatternTest = true);
         Host.Quit();

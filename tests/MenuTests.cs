@@ -21,6 +21,9 @@ public class MenuTests
         Assert.Equal(new[] { "100 lives" }, Play.Texts("EasyDesc"));
         Play.Run("hover Hard");
         Assert.Equal((0, 1), (Play.Screen.Count(l => l.StartsWith("text EasyDesc")), Play.Screen.Count(l => l.StartsWith("text HardDesc"))));
+        Play.Load("Menu");
+        Play.Run("click NewGame");
+        Assert.True(Play.Active("Solo"));
     }
 
     [Fact]
@@ -90,7 +93,8 @@ public class MenuTests
         Play.Run("click Training");
         Assert.Equal(("Back", true), (Play.Selected, Play.Active("AlerteNoPattern")));
         Play.Run("click Back");
-        GameManager.bestPattern = 12;
+        // As an Easy game leaves them, whose lives a practice start doesn't take.
+        (GameManager.bestPattern, GameManager.difficulty) = (12, 0);
         Play.Load("Menu");
         Play.Run("click Training");
         Assert.Equal(Enumerable.Range(1, 10).Select(i => i.ToString()), PatternButtons());

@@ -32,7 +32,6 @@ static class Play
         Player.inputs = new string[2];
         ProfilesDatas.profilesDatas = new ProfileInfos[3];
         ProfileInfos.currentInstance = null;
-        typeof(Menu).GetField("soloOrCoop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(Menu).GetField("page", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
         if (SoundManager.GetInstance()) SoundManager.GetInstance().kpopmode = false;
         foreach (string who in new[] { "solo", "coop keyboard 1", "coop keyboard 2" })

@@ -67,9 +67,16 @@ public class ProfileTests
         ProfilesDatas.profilesDatas[0] = new ProfileInfos("Ann", -1, 2, -1, 0, false, null, false);
         ProfilesDatas.profilesDatas[1] = new ProfileInfos("Bob", -1, 5, -1, 0, false, null, false);
         Play.Load("ProfilesMenu");
-        Play.Run("click Delete1");
+        Play.Run("click Profile1", "click Quit", "frames 1", "click Delete1");
         Assert.Equal(new[] { "Create Profile", "Bob", "Create Profile" }, Play.Texts("ProfileName"));
         Assert.False(Play.Active("Thumbnail") && Play.Find<Image>("Thumbnail").transform.parent.name == "Profile1");
+        Host.Quit();
+        ProfilesDatas.profilesDatas = new ProfileInfos[3];
+        Play.Load("ProfilesMenu");
+        Assert.Equal(new[] { "Create Profile", "Bob", "Create Profile" }, Play.Texts("ProfileName"));
+
+        // An empty slot left with Back stays empty.
+        Play.Run("click Profile2", "click Quit", "frames 1", "click Profile3", "click Back");
         Host.Quit();
         ProfilesDatas.profilesDatas = new ProfileInfos[3];
         Play.Load("ProfilesMenu");

@@ -65,9 +65,7 @@ public class MenuTests
         Play.Menu();
         Assert.Contains("no active click target named Continue", Play.Run("click Continue"));
         Assert.False(Play.Active("PanelLoadScreen"));
-        (GameManager.savedLoop, GameManager.savedLives) = (1, 42);
-        Play.Load("Menu");
-        Play.Run("click Continue", "frames 1", "press Submit", "frames 1");
+        Play.Continue(1, 42);
         Play.Shows("text LoopNbr: 3 / 100");
         Play.Shows("text Lives: 042");
     }

@@ -222,9 +222,7 @@ public class GameTests
         string boss = gm.Boss.position.ToString();
         Play.Run("frames 60");
         Assert.NotEqual(boss, gm.Boss.position.ToString());
-        Host.Quit();
-        ProfilesDatas.profilesDatas = new ProfileInfos[3];
-        SaveLoad.Load();
+        Play.Restart();
         Assert.Equal((-1, 100), (ProfilesDatas.profilesDatas[0].currLoop, ProfilesDatas.profilesDatas[0].bestPattern));
     }
 
@@ -247,15 +245,11 @@ public class GameTests
     public void QuitDuringGameNeverLowersBestPattern()
     {
         Play.Game(g => (GameManager.loadPatternStart, GameManager.bestPattern, ProfileInfos.currentInstance.bestPattern, ProfileInfos.currentInstance.currLoop) = (1, 6, 6, 3));
-        Host.Quit();
-        ProfilesDatas.profilesDatas = new ProfileInfos[3];
-        Play.Load("ProfilesMenu");
+        Play.Restart();
         Assert.Equal(("6", -1, -1), (Play.Texts("BestLoop")[0], ProfilesDatas.profilesDatas[0].currLoop, ProfilesDatas.profilesDatas[0].lives));
 
         Play.Game(g => g.skipFirstPatternTest = true);
-        Host.Quit();
-        ProfilesDatas.profilesDatas = new ProfileInfos[3];
-        Play.Load("ProfilesMenu");
+        Play.Restart();
         Assert.Equal("2", Play.Texts("BestLoop")[0]);
     }
 

@@ -54,6 +54,14 @@ static class Play
         ProfileInfos.currentInstance.LoadProfile();
     }
 
+    /// <summary>Quits, forgets the profiles held in memory and starts again at the profile screen, which reads the save file.</summary>
+    public static void Restart()
+    {
+        Host.Quit();
+        ProfilesDatas.profilesDatas = new ProfileInfos[3];
+        Load("ProfilesMenu");
+    }
+
     public static void Menu()
     {
         Profile();

@@ -70,16 +70,12 @@ public class ProfileTests
         Play.Run("click Profile1", "click Quit", "frames 1", "click Delete1");
         Assert.Equal(new[] { "Create Profile", "Bob", "Create Profile" }, Play.Texts("ProfileName"));
         Assert.False(Play.Active("Thumbnail") && Play.Find<Image>("Thumbnail").transform.parent.name == "Profile1");
-        Host.Quit();
-        ProfilesDatas.profilesDatas = new ProfileInfos[3];
-        Play.Load("ProfilesMenu");
+        Play.Restart();
         Assert.Equal(new[] { "Create Profile", "Bob", "Create Profile" }, Play.Texts("ProfileName"));
 
         // An empty slot left with Back stays empty.
         Play.Run("click Profile2", "click Quit", "frames 1", "click Profile3", "click Back");
-        Host.Quit();
-        ProfilesDatas.profilesDatas = new ProfileInfos[3];
-        Play.Load("ProfilesMenu");
+        Play.Restart();
         Assert.Equal(new[] { "Create Profile", "Bob", "Create Profile" }, Play.Texts("ProfileName"));
     }
 

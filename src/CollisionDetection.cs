@@ -21,7 +21,7 @@ public class CollisionDetection : MonoBehaviour
     private void Start()
     {
         cameraCollision = GetComponent<Camera>();
-        mainTexture = new RenderTexture(cameraCollision.pixelWidth, cameraCollision.pixelHeight, (int)cameraCollision.depth);
+        mainTexture = new RenderTexture(cameraCollision.pixelWidth, cameraCollision.pixelHeight, 24);
         cameraCollision.targetTexture = mainTexture;
         tex = new Texture2D(mainTexture.width, mainTexture.height);
         pixelWidth = cameraCollision.pixelWidth;

@@ -359,22 +359,23 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        // Reload returns to the menu, saving progress first; practice starts save loop and lives
-        // as -1 so nothing resumes from them.
+        // Reload returns to the menu, saving progress first; after victory, after game over and in
+        // practice loop and lives are saved as -1 so nothing resumes from them.
         if (Input.GetButtonDown("Reload"))
         {
-            int pattern = (currLoop * 2) + 1 + (loops[currLoop].endPatt ? 1 : 0);
+            bool ended = victory || lives <= 0 || loadPatternStart != -1;
+            int pattern = victory ? 100 : (currLoop * 2) + 1 + (loops[currLoop].endPatt ? 1 : 0);
             if (pattern > bestPattern)
             {
                 bestPattern = pattern;
                 ProfileInfos.currentInstance.bestPattern = bestPattern;
 
-                savedTime = Time.timeSinceLevelLoad;
+                savedTime = Time.timeSinceLevelLoad + (loadGame ? savedTime : 0);
                 ProfileInfos.currentInstance.time = savedTime;
             }
-            savedLoop = loadPatternStart != -1 ? -1 : currLoop;
+            savedLoop = ended ? -1 : currLoop;
             ProfileInfos.currentInstance.currLoop = savedLoop;
-            savedLives = loadPatternStart != -1 ? -1 : lives;
+            savedLives = ended ? -1 : lives;
             ProfileInfos.currentInstance.lives = savedLives;
             ProfileInfos.currentInstance.coop = coop;
 
@@ -681,7 +682,7 @@ public class GameManager : MonoBehaviour
             ProfileInfos.currentInstance.bestPattern = bestPattern;
         }
 
-        savedTime = Time.timeSinceLevelLoad;
+        savedTime = Time.timeSinceLevelLoad + (loadGame ? savedTime : 0);
         ProfileInfos.currentInstance.time = savedTime;
 
         SaveLoad.Save();

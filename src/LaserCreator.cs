@@ -25,6 +25,8 @@ public class LaserCreator : PatternCreator
 	public override void TurnOff()
 	{
 		patternGoing = false;
+		CancelInvoke();
+		StopAllCoroutines();
 		// NaN makes any later curve lookup based on startTime meaningless until TurnOn sets it
 		// again.
 		startTime = float.NaN;

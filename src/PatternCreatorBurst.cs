@@ -33,7 +33,10 @@ public class PatternCreatorBurst : PatternCreator
     public override void TurnOff()
     {
         patternGoing = false;
-        // The running coroutine exits at its next loop check, so at most one more wait elapses.
+        // A pending start and the running coroutine stop at once, so a later TurnOn runs the only
+        // volley loop.
+        CancelInvoke();
+        StopAllCoroutines();
         startTime = float.NaN;
     }
 

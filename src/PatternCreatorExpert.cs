@@ -31,7 +31,6 @@ public class PatternCreatorExpert : MonoBehaviour
     void Start()
     {
         Application.targetFrameRate = 60;
-        StartCoroutine(Pattern());
         Debug.Log(iterRay);
         // The interval is one full 360-degree sweep spread over timer seconds. For example, timer
         // 2 and iterRay(0) at 10 give 36 steps, about 0.056 seconds each.
@@ -40,6 +39,7 @@ public class PatternCreatorExpert : MonoBehaviour
         // Rounds the interval to milliseconds, so 0.0555 becomes 0.056.
         delay = Mathf.Round(delay*1000)/1000;
         Debug.Log("after : " + delay);
+        StartCoroutine(Pattern());
     }
 
     private Object Create(Vector3 pos, Quaternion rot, AnimationCurve speed, AnimationCurve rotLT = null)

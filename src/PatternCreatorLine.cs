@@ -34,6 +34,8 @@ public class PatternCreatorLine : PatternCreator
     public override void TurnOff()
     {
         patternGoing = false;
+        CancelInvoke();
+        StopAllCoroutines();
         startTime = float.NaN;
     }
 

@@ -22,6 +22,8 @@ public class PatternCreatorProg : PatternCreator
     public override void TurnOff()
     {
         patternGoing = false;
+        CancelInvoke();
+        StopAllCoroutines();
         startTime = float.NaN;
     }
 

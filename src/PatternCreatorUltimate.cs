@@ -25,6 +25,8 @@ public class PatternCreatorUltimate : PatternCreator
     public override void TurnOff()
     {
         patternGoing = false;
+        CancelInvoke();
+        StopAllCoroutines();
         startTime = float.NaN;
     }
 

@@ -109,7 +109,7 @@ sealed class ProfilesBinder : SerializationBinder
 public static class SaveLoad
 {
 
-    static string filePath = Application.persistentDataPath + "savedDatas.data";
+    static string filePath = Path.Combine(Application.persistentDataPath, "savedDatas.data");
     static IFormatter formatter = new BinaryFormatter { Binder = new ProfilesBinder() };
 
 
@@ -138,9 +138,17 @@ public static class SaveLoad
     {
         if (File.Exists(filePath))
         {
-            FileStream readStream = new FileStream(fileName, FileMode.Open);
-            ProfilesDatas wins = (ProfilesDatas)formatter.Deserialize(readStream);
-            readStream.Close();
+            // An empty or unreadable file leaves the profiles empty.
+            using (FileStream readStream = new FileStream(fileName, FileMode.Open))
+            {
+                try
+                {
+                    ProfilesDatas wins = (ProfilesDatas)formatter.Deserialize(readStream);
+                }
+                catch (SerializationException)
+                {
+                }
+            }
         }
     }
 

@@ -92,6 +92,7 @@ public class SoundManager : MonoBehaviour
             timer += Time.deltaTime;
             yield return 0;
         }
+        BGM.pitch = value;
     }
 
     public void PlayMusicMenu()

@@ -93,6 +93,13 @@ public class GameTests
         int before = Host.Live<Bullet>().Count();
         Play.Run("frames 4");
         Assert.Equal(before + 16, Host.Live<Bullet>().Count());
+        // Turned off and on again mid-wait, the emitter keeps one volley every 1.5 s.
+        Play.Run("frames 45");
+        gm.loops[0].pattern.sources[0].TurnOff();
+        gm.loops[0].pattern.sources[0].TurnOn();
+        float turnedOn = Time.time;
+        Play.Run("frames 80");
+        Assert.Equal(16, gm.bulletPool.Concat(gm.bulletPoolActive).Count(b => b.GetComponent<Bullet>().creationTime >= turnedOn));
 
         gm = Play.Game(g => (g.currLoop, g.skipFirstPatternTest, GameManager.godmode) = (1, true, true));
         Play.Run("frames 122");
@@ -239,6 +246,16 @@ public class GameTests
         Play.Game(g => GameManager.loadPatternStart = 2);
         Play.Run("press Reload", "frames 1");
         Assert.Equal((-1, -1), (GameManager.savedLoop, ProfileInfos.currentInstance.currLoop));
+
+        // After game over or victory there is nothing to continue either.
+        Play.Game(g => (g.skipFirstPatternTest, g.lives) = (true, 1), difficulty: 10);
+        Play.Until(() => Play.Active("PanelGameOver"));
+        Play.Run("press Reload", "frames 1");
+        Assert.Equal(("Menu", -1, -1), (Host.activeScene, GameManager.savedLoop, ProfileInfos.currentInstance.currLoop));
+        Play.Game(g => (g.currLoop, g.skipFirstPatternTest, GameManager.godmode) = (49, true, true));
+        Play.Until(() => Play.Active("VictoryPanel"), 700);
+        Play.Run("press Reload", "frames 1");
+        Assert.Equal(("Menu", -1, -1), (Host.activeScene, GameManager.savedLoop, ProfileInfos.currentInstance.currLoop));
     }
 
     [Fact]

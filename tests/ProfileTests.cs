@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -102,6 +101,7 @@ public class ProfileTests
         string home = Directory.CreateTempSubdirectory("bullet-hell-home-").FullName;
         Session(home, "click Profile1\ntype Dana\npress Submit\nframes 1\nclick Quit\nframes 1\nclick Quit\n");
         Assert.Contains("text ProfileName: Dana", Session(home, "show\nclick Quit\n"));
+        Assert.True(File.Exists(Path.Combine(home, "BulletHell", "savedDatas.data")));
         Directory.Delete(home, true);
     }
 
@@ -115,7 +115,13 @@ public class ProfileTests
         Play.Load("ProfilesMenu");
         Assert.Equal(new[] { "Create Profile", "Create Profile", "Eve" }, Play.Texts("ProfileName"));
 
+        // A file of another type, or an empty one, is refused and the screen starts with empty slots.
         using (FileStream file = File.Create(Play.SaveFile)) new BinaryFormatter().Serialize(file, new System.Collections.Generic.List<string> { "Mallory" });
-        Assert.Throws<SerializationException>(SaveLoad.Load);
+        ProfilesDatas.profilesDatas = new ProfileInfos[3];
+        Play.Load("ProfilesMenu");
+        Assert.Equal(new[] { "Create Profile", "Create Profile", "Create Profile" }, Play.Texts("ProfileName"));
+        File.Create(Play.SaveFile).Dispose();
+        Play.Load("ProfilesMenu");
+        Assert.Equal(new[] { "Create Profile", "Create Profile", "Create Profile" }, Play.Texts("ProfileName"));
     }
 }

@@ -301,8 +301,8 @@ public class GameManager : MonoBehaviour
                 DifficultyText.text = "Hard";
                 break;
         }
-        // Total play time includes time saved before a reload; 3725 s shows as 1h 2m 5s.
-        float timer = Time.timeSinceLevelLoad + savedTime;
+        // Total play time adds the time saved for a continued run; 3725 s shows as 1h 2m 5s.
+        float timer = Time.timeSinceLevelLoad + (loadGame ? savedTime : 0);
         int hours = (int)(timer / 3600);
         timer %= 3600;
         int minutes = (int)(timer / 60);

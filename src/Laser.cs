@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// The laser runs in three phases. The caution ray grows to length, blinks while charging, then

@@ -1,8 +1,4 @@
 using UnityEngine;
-#if UNITY_EDITOR
-using UnityEditor;
-#endif
-using System.Xml.Serialization;
 using System;
 using System.IO;
 using System.Runtime.Serialization;

@@ -165,7 +165,3 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene { name = Host.scene };
     }
 }
-
-namespace UnityEngine.UIElements
-{
-}

@@ -40,10 +40,9 @@ public class CollisionDetection : MonoBehaviour
             Vector3[] pos = { cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[0].position) };
             if (GameManager.coop == true)
             {
-                Vector3[] pos2 = { cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[0].position), cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[1].position) };
-                pos = pos2;
+                pos = new Vector3[] { cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[0].position), cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[1].position) };
             }
-            Texture2D texture = GetRTPixels(cameraCollision.targetTexture);
+            GetRTPixels(cameraCollision.targetTexture);
             for (int i = 0; i < pos.GetLength(0); i++)
             {
                 // A hidden player (respawning or after game over) can't be hit.

@@ -48,7 +48,7 @@ public class LaserCreator : PatternCreator
 			float ray = rotSpawner.Evaluate(Time.time - startTime);
 			for(int i = 0; i < numberBullets; i++)
 			{
-				Object currentLaser = CreateLaser(
+				CreateLaser(
 					transform.position,
 					transform.rotation * Quaternion.Euler(new Vector3(0, ray, 0)) * Quaternion.Euler(new Vector3(0, (-maxRay/2) + ((maxRay/numberBullets) * (i+0.5f)), 0))
 				);

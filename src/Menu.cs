@@ -67,10 +67,9 @@ public class Menu : MonoBehaviour
         OnMainMenu = true;
 
         // Thumbnails
-        int i = 0;
         patternThumbnails = Resources.LoadAll<Sprite>("PatternThumbnails/");
         Debug.Log("thumbnailfound : " + patternThumbnails.Length);
-        i = 1;
+        int i = 1;
         // Pattern slot i (counting from 1) takes the first thumbnail whose name begins with "i.".
         // For example, slot 3 matches "3.xxx". Child 1 of each pattern holds the thumbnail.
         foreach (GameObject pattern in patterns)
@@ -229,8 +228,6 @@ public class Menu : MonoBehaviour
         if (!soloOrCoop)
         {
             soloOrCoop = true;
-            Navigation newNavigation = new Navigation();
-            newNavigation.selectOnRight = SoloButton.GetComponent<Button>();
             SoloButton.SetActive(true);
             CoopButton.SetActive(true);
             SoloButton.GetComponent<Selectable>().Select();

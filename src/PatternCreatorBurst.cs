@@ -47,7 +47,6 @@ public class PatternCreatorBurst : PatternCreator
 
     public override IEnumerator Pattern()
     {
-        float pile = 0;
         while (patternGoing)
         {
 			// Turns only around Y, because the target keeps this object's height.
@@ -57,7 +56,7 @@ public class PatternCreatorBurst : PatternCreator
             {
                 // Spaces the bullets evenly. For example, with nbBullets 8 they are 45 degrees
                 // apart. A value of 0 fires nothing.
-                Object bullet = Create(this.transform.position, this.transform.rotation * Quaternion.Euler(new Vector3(0, ray, 0)) * Quaternion.Euler((new Vector3(0, 360f / nbBullets, 0)) * i), spdOvrLifetime, rotOvrLifetime);
+                Create(this.transform.position, this.transform.rotation * Quaternion.Euler(new Vector3(0, ray, 0)) * Quaternion.Euler((new Vector3(0, 360f / nbBullets, 0)) * i), spdOvrLifetime, rotOvrLifetime);
             }
             float timerB = timer.Evaluate(Time.time - startTime);
             yield return new WaitForSeconds(timerB);

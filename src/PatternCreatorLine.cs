@@ -46,7 +46,6 @@ public class PatternCreatorLine : PatternCreator
 
     public override IEnumerator Pattern()
     {
-        float pile = 0;
         while (patternGoing)
         {
 			if (focusPlayer) this.transform.LookAt(new Vector3(GameManager.GetInstance().nearestPlayer.position.x, this.transform.position.y, GameManager.GetInstance().nearestPlayer.position.z));
@@ -55,7 +54,7 @@ public class PatternCreatorLine : PatternCreator
             {
                 // Each bullet sits in the middle of its slice. For example, maxRay 90 with 3
                 // bullets gives -30, 0 and 30 degrees.
-                Object bullet = Create(this.transform.position, this.transform.rotation * Quaternion.Euler(new Vector3(0, ray, 0)) * Quaternion.Euler(new Vector3(0, -maxRay/2+maxRay/numberBullets*(i+0.5f), 0)), spdOvrLifetime, rotOvrLifetime);
+                Create(this.transform.position, this.transform.rotation * Quaternion.Euler(new Vector3(0, ray, 0)) * Quaternion.Euler(new Vector3(0, -maxRay/2+maxRay/numberBullets*(i+0.5f), 0)), spdOvrLifetime, rotOvrLifetime);
             }
             float timerB = timer.Evaluate(Time.time - startTime);
             yield return new WaitForSeconds(timerB);

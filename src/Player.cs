@@ -84,8 +84,7 @@ public class Player : MonoBehaviour
     {
         float deadZone = 0.4f;
 
-        Vector2 input = new Vector2(0f, 0f);
-        input = new Vector2(Input.GetAxisRaw("Horizontal player " + inputs[playerNbr -1]), Input.GetAxisRaw("Vertical player " + inputs[playerNbr - 1]));
+        Vector2 input = new Vector2(Input.GetAxisRaw("Horizontal player " + inputs[playerNbr -1]), Input.GetAxisRaw("Vertical player " + inputs[playerNbr - 1]));
         // Outside the dead zone each axis snaps to ±1, and inside it becomes 0, giving eight
         // directions. Normalize keeps diagonals at the same speed.
         if (input.x < -deadZone)

@@ -36,11 +36,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public struct Navigation
-    {
-        public Selectable selectOnRight { get; set; }
-    }
-
     public class Button : Selectable
     {
         public UnityEvent onClick { get; } = new UnityEvent();

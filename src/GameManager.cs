@@ -564,7 +564,7 @@ public class GameManager : MonoBehaviour
     /// Pixel-based hit test: renders the collision camera offscreen, reads it back and checks a box
     /// around each player for pure yellow with zero alpha.
     /// </summary>
-    IEnumerator Readpixelscoroutine()
+    IEnumerator ReadPixelsCoroutine()
     {
         // Reading pixels is only valid once the frame has finished rendering.
         yield return new WaitForEndOfFrame();

@@ -153,7 +153,7 @@ public class Menu : MonoBehaviour
         // Appends whatever was typed this frame, which can be several characters or none.
         cheatCode += actual;
 
-        bool coucou = true;
+        bool matching = true;
         // Each typed character must match the same position in either code, or the buffer is
         // cleared. A position past the end of a code is a mismatch for that code.
         for (int i = 0; i < cheatCode.Length; i++)
@@ -163,12 +163,12 @@ public class Menu : MonoBehaviour
                 if (i >= codeGod.Length || !codeGod[i].Equals(cheatCode[i]))
                 {
                     cheatCode = string.Empty;
-                    coucou = false;
+                    matching = false;
                 }
             }
         }
 
-        if (coucou)
+        if (matching)
         {
             // Typing the full god code only makes the god mode toggle usable; turning it on is
             // still left to the player.

@@ -18,16 +18,16 @@ public class ProfileInfos
     public string[] inputs;
     public bool coop;
 
-    public ProfileInfos(string p, int c, int b, int l, float t, bool g, string[] i, bool co)
+    public ProfileInfos(string profileName, int currLoop, int bestPattern, int lives, float time, bool godModeUsed, string[] inputs, bool coop)
     {
-        profileName = p;
-        currLoop = c;
-        bestPattern = b;
-        lives = l;
-        time = t;
-        godModeUsed = g;
-        inputs = i;
-        coop = co;
+        this.profileName = profileName;
+        this.currLoop = currLoop;
+        this.bestPattern = bestPattern;
+        this.lives = lives;
+        this.time = time;
+        this.godModeUsed = godModeUsed;
+        this.inputs = inputs;
+        this.coop = coop;
     }
 
     public static ProfileInfos blankProfile(string name)
@@ -115,7 +115,7 @@ public static class SaveLoad
         {
             File.Create(filePath).Dispose();
         }
-        ProfilesDatas wins = new ProfilesDatas();
+        ProfilesDatas datas = new ProfilesDatas();
         if (GameManager.profileNumber != -1)
         {
             ProfilesDatas.profilesDatas[GameManager.profileNumber] = ProfileInfos.currentInstance;
@@ -126,7 +126,7 @@ public static class SaveLoad
         }
         FileStream stream = new FileStream(fileName, FileMode.Create);
         
-        formatter.Serialize(stream, wins);
+        formatter.Serialize(stream, datas);
         stream.Close();
     }
 
@@ -139,7 +139,7 @@ public static class SaveLoad
             {
                 try
                 {
-                    ProfilesDatas wins = (ProfilesDatas)formatter.Deserialize(readStream);
+                    ProfilesDatas datas = (ProfilesDatas)formatter.Deserialize(readStream);
                 }
                 catch (SerializationException)
                 {

@@ -42,9 +42,9 @@ public class SoundManager : MonoBehaviour
         }
 
         // Needs at least two AudioSources on this object: the first is music, the second effects.
-        AudioSource[] temp = GetComponents<AudioSource>();
-        BGM = temp[0];
-        SFX = temp[1];
+        AudioSource[] sources = GetComponents<AudioSource>();
+        BGM = sources[0];
+        SFX = sources[1];
 
         BGM.loop = true;
         SFX.loop = false;

@@ -284,7 +284,7 @@ public class GameManager : MonoBehaviour
         bestPattern = 100;
         savedLoop = -1;
         ProfileInfos.currentInstance.currLoop = -1;
-        ProfileInfos.currentInstance.bestPattern = 100;
+        ProfileInfos.currentInstance.bestPattern = bestPattern;
 
         SoundManager.GetInstance().PlayBossDamage();
         VictoryPanel.SetActive(true);
@@ -309,7 +309,7 @@ public class GameManager : MonoBehaviour
         timer %= 60;
         int seconds = (int)(timer);
         TimeText.text = hours + "h " + minutes + "m " + seconds + "s";
-        LivesText.text = lives + string.Empty;
+        LivesText.text = lives.ToString();
 
         // forever=true keeps the boss shaking on the victory screen; this coroutine never ends.
         StartCoroutine(BossDamageCo(true));
@@ -491,13 +491,13 @@ public class GameManager : MonoBehaviour
         {
             livesText.text = "00" + lives;
         }
-        else if (lives > 9 && lives <= 99)
+        else if (lives <= 99)
         {
             livesText.text = "0" + lives;
         }
         else
         {
-            livesText.text = string.Empty + lives;
+            livesText.text = lives.ToString();
         }
     }
 

@@ -98,7 +98,7 @@ public class Laser : MonoBehaviour
             }
             ParticleSystem.MainModule psMain = ps.main;
             // Tinted halfway between the ray's start and end colours.
-            psMain.startColor = (Color.Lerp(cautionRay.startColor, cautionRay.endColor, 0.5f));
+            psMain.startColor = Color.Lerp(cautionRay.startColor, cautionRay.endColor, 0.5f);
             ParticleSystem.ShapeModule shape = ps.shape;
             shape.scale = new Vector3(progressionWidth, 0f, length);
             ps.gameObject.SetActive(true);

@@ -125,7 +125,7 @@ public class Menu : MonoBehaviour
                 EasyDesc.enabled = false;
                 HardDesc.enabled = true;
             }
-            else if (selectedButton != Easy && selectedButton != Hard)
+            else
             {
                 EasyDesc.enabled = false;
                 HardDesc.enabled = false;
@@ -364,10 +364,10 @@ public class Menu : MonoBehaviour
             }
 
             //Else Select
-            PreviousPatternsButton.SetActive(page == 1 ? false : true);
+            PreviousPatternsButton.SetActive(page != 1);
             // Ten pages of ten give the 100 entries that NextPatterns, PreviousPatterns and Back
             // clear.
-            NextPatternsButton.SetActive(page == 10 ? false : true);
+            NextPatternsButton.SetActive(page != 10);
 
             if (changePage == 0)
                 backTraining.Select();

@@ -57,7 +57,7 @@ public class PatternCreatorExpert : MonoBehaviour
         while (patternGoing)
         {
             Debug.Log("creationBuillezer i : " + shotCount + ", angle : " + shotCount + ", delay : " + delay);
-            // The curve is read at a tenth-thirtieth of real time, so 30 seconds of play equal 1
+            // The curve is read at a thirtieth of real time, so 30 seconds of play equal 1
             // on the curve.
             Create(this.transform.position, this.transform.rotation * Quaternion.Euler(new Vector3(0, lastAngle+4000*iterRay.Evaluate((Time.time - startTime)/30), 0)), spdOvrLifetime, rotOvrLifetime);
             lastAngle = iterRay.Evaluate((Time.time - startTime) / 30);

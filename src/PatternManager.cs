@@ -96,7 +96,7 @@ public class PatternManager : MonoBehaviour
         for (int i = 0; i < sources.Length; i++)
         {
             // In solo play, sources marked player2 are neither started nor stopped.
-            if (GameManager.coop || (!GameManager.coop && !sources[i].player2))
+            if (GameManager.coop || !sources[i].player2)
             {
                 sources[i].gameObject.SetActive(true);
                 sources[i].TurnOn();
@@ -109,7 +109,7 @@ public class PatternManager : MonoBehaviour
     {
         for (int i = 0; i < sources.Length; i++)
         {
-            if (GameManager.coop || (!GameManager.coop && !sources[i].player2))
+            if (GameManager.coop || !sources[i].player2)
             {
                 sources[i].gameObject.SetActive(false);
                 sources[i].TurnOff();

@@ -54,7 +54,7 @@ public class ProfilesMenu : MonoBehaviour
                 if (child.name.Equals("BestLoop"))
                 {
                     // A bestPattern of -1 (none unlocked) is shown as 0.
-                    child.GetComponent<Text>().text = info == null ? string.Empty : string.Empty + (info.bestPattern == -1 ? 0 : info.bestPattern);
+                    child.GetComponent<Text>().text = info == null ? string.Empty : (info.bestPattern == -1 ? 0 : info.bestPattern).ToString();
                 }
 
                 if (child.name.Equals("Thumbnail") && info != null)
@@ -69,7 +69,7 @@ public class ProfilesMenu : MonoBehaviour
                             child.GetComponent<Image>().sprite = sprite;
                         }
                     }
-                    child.gameObject.SetActive(info.bestPattern == -1 ? false : true);
+                    child.gameObject.SetActive(info.bestPattern != -1);
                 }
             }
         }

@@ -274,7 +274,7 @@ public class GameManager : MonoBehaviour
         player[playerNbr - 1].gameObject.SetActive(true);
 
         player[playerNbr - 1].GetComponent<Player>().attachedPatterns.transform.parent = player[playerNbr - 1];
-        player[playerNbr - 1].GetComponent<Player>().attachedPatterns.transform.localPosition = new Vector3(0, 0, 0);
+        player[playerNbr - 1].GetComponent<Player>().attachedPatterns.transform.localPosition = Vector3.zero;
     }
 
     void Victory()

@@ -184,7 +184,7 @@ public class PatternCreator : MonoBehaviour
     {
         // An empty list would spawn nothing, so a zero offset is added. This changes the list
         // permanently.
-        if (moreInstantiations.Count == 0) moreInstantiations.Add(new Vector3(0, 0, 0));
+        if (moreInstantiations.Count == 0) moreInstantiations.Add(Vector3.zero);
         foreach (Vector3 vec in moreInstantiations)
         {
             // This always takes the head of the pool and has no empty check. If the pool runs dry
@@ -290,7 +290,7 @@ public class PatternCreator : MonoBehaviour
     /// </summary>
     public Object CreateLaser(Vector3 pos, Quaternion rot)
     {
-        if (moreInstantiations.Count == 0) moreInstantiations.Add(new Vector3(0, 0, 0));
+        if (moreInstantiations.Count == 0) moreInstantiations.Add(Vector3.zero);
         foreach (Vector3 vec in moreInstantiations)
         {
             laserObj = GameManager.GetInstance().laserPool[0];

@@ -42,7 +42,7 @@ public class CollisionDetection : MonoBehaviour
             {
                 pos = new Vector3[] { cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[0].position), cameraCollision.WorldToScreenPoint(GameManager.GetInstance().player[1].position) };
             }
-            GetRTPixels(cameraCollision.targetTexture);
+            Texture2D texture = GetRTPixels(cameraCollision.targetTexture);
             for (int i = 0; i < pos.GetLength(0); i++)
             {
                 // A hidden player (respawning or after game over) can't be hit.
@@ -58,7 +58,7 @@ public class CollisionDetection : MonoBehaviour
 
                         // Needs an exact match on yellow with zero alpha. A near colour does not
                         // count.
-                        if (tex.GetPixel(j, k) == new Color(1f, 1f, 0, 0))
+                        if (texture.GetPixel(j, k) == new Color(1f, 1f, 0, 0))
                         {
                             // Pushes both loops to their ends, so one hit costs this player a
                             // single life per frame.
